@@ -50,7 +50,8 @@ def results(cursor):
             elif is_int:
                 out += struct.pack('<Bi', 4, value)
             else:
-                out += struct.pack('<H', len(text(str(value)))) + text(str(value))
+                encoded = text(str(value))
+                out += struct.pack('<H', len(encoded)) + encoded
     return out + done(0x10, len(rows))
 
 
