@@ -92,8 +92,8 @@ namespace utils
 
             insertCmd.Connection = con;
             insertCmd.CommandText = insertQry;
-            // Only the date part is sent, so the time of day is dropped.
-            insertCmd.Parameters.AddWithValue("@postDate", postData.postDate.ToShortDateString());
+            // Sent as ISO 8601 text with the time, which CONVERT reads the same in any culture or language.
+            insertCmd.Parameters.AddWithValue("@postDate", postData.postDate.ToString("s"));
             insertCmd.Parameters.AddWithValue("@postedBy", postData.postedBy);
             insertCmd.Parameters.AddWithValue("@postUrl", postData.postUrl ?? string.Empty);
             insertCmd.Parameters.AddWithValue("@catagory", postData.catagory);

@@ -8,7 +8,7 @@ COLLATION = bytes.fromhex('0904d00034')
 T_SQL = [(r'INT IDENTITY\(1,1\)', 'INTEGER'), (r'GETDATE\(\)', "datetime('now', 'localtime')"),
          (r'CONVERT\(\s*Datetime\s*,\s*(\w+)\s*\)', r'to_date(\1)')]
 db = sqlite3.connect(':memory:', check_same_thread=False, isolation_level=None)
-db.create_function('to_date', 1, lambda text: datetime.datetime.strptime(text, '%m/%d/%Y').isoformat())
+db.create_function('to_date', 1, lambda text: datetime.datetime.fromisoformat(text).isoformat())
 lock = threading.Lock()
 
 

@@ -47,8 +47,8 @@ public class SaathiDataTests
         Assert.Equal(1, insert(new UtilPost { postUrl = "u:empty" }));
         Assert.Equal(1, insert(new UtilPost { postUrl = "u:full", postedBy = "alice", catagory = "3", group = "friends", postDate = new DateTime(2025, 3, 4, 10, 30, 0) }));
         var posts = postsNewestFirst();
-        Assert.Contains($"u:empty|{DateTime.Now.ToShortDateString()}|Guest|0|xyz group", posts);
-        Assert.Contains($"u:full|{new DateTime(2025, 3, 4).ToShortDateString()}|alice|3|friends", posts);
+        Assert.Contains(posts, post => post.StartsWith($"u:empty|{DateTime.Today:yyyy-MM-dd}T") && post.EndsWith("|Guest|0|xyz group"));
+        Assert.Contains("u:full|2025-03-04T10:30:00|alice|3|friends", posts);
     }
 
     [Fact]
@@ -56,7 +56,10 @@ public class SaathiDataTests
     {
         insert(new UtilPost { postUrl = "u:december", postDate = new DateTime(2025, 12, 1) });
         insert(new UtilPost { postUrl = "u:january", postDate = new DateTime(2026, 1, 5) });
+        insert(new UtilPost { postUrl = "u:morning", postDate = new DateTime(2026, 2, 1, 8, 0, 0) });
+        insert(new UtilPost { postUrl = "u:evening", postDate = new DateTime(2026, 2, 1, 20, 0, 0) });
         var urls = postsNewestFirst().ConvertAll(post => post.Split('|')[0]);
         Assert.True(urls.IndexOf("u:january") < urls.IndexOf("u:december"));
+        Assert.True(urls.IndexOf("u:evening") < urls.IndexOf("u:morning"));
     }
 }
