@@ -15,8 +15,7 @@ namespace utils
             // Throws if the "saathiConnection" entry is missing from the configuration file.
             SqlConnection myConnection = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["saathiConnection"].ConnectionString);
 
-            // Any failure to open is swallowed, so the caller may get back a connection that is
-            // still closed.
+            // A failure to open is passed on to the caller.
             try
             {
                 if (myConnection.State == ConnectionState.Closed)
@@ -27,6 +26,7 @@ namespace utils
             }
             catch (Exception)
             {
+                throw;
             }
 
             return myConnection;
